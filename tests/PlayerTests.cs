@@ -1,0 +1,108 @@
+using System;
+using System.Buffers.Binary;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using I2.Loc;
+using ixrivik;
+using RenderHeads.Media.AVProVideo;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+// Each test loads the player scene as the host does and runs its loop.
+public class PlayerTests : IDisposable {
+	readonly string dir = Directory.CreateTempSubdirectory ().FullName;
+
+	public PlayerTests () {
+		MainMenu.streamBaseURL = dir + "/";
+		Application.persistentDataPath = dir;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		CultureInfo.CurrentUICulture = new CultureInfo ("en-US");
+		VR.hasStartedFromAnotherScene = false;
+		string english = Directory.CreateDirectory (Path.Combine (dir, "two_drops_of_patience", "english")).FullName;
+		File.WriteAllText (Path.Combine (english, "playlist_ultrahd.m3u8"), "#EXTM3U\n#EXTINF:60.0,\na.ts\n#EXTINF:60.0,\nb.ts\n#EXTINF:5.4,\nc.ts\n#EXT-X-ENDLIST\n");
+	}
+
+	public void Dispose () {
+		Directory.Delete (dir, true);
+	}
+
+	// An MP4 header: only the mvhd box, which holds the duration.
+	void Mp4 (string fileName, uint timescale, uint duration) {
+		byte[] data = new byte[28];
+		"mvhd"u8.CopyTo (data.AsSpan (4));
+		BinaryPrimitives.WriteUInt32BigEndian (data.AsSpan (20), timescale);
+		BinaryPrimitives.WriteUInt32BigEndian (data.AsSpan (24), duration);
+		File.WriteAllBytes (Path.Combine (dir, fileName), data);
+	}
+
+	static VR Play (VideoModel fromMenu = null) {
+		if (fromMenu != null) {
+			MainMenu.currentVideoModel = fromMenu;
+			VR.hasStartedFromAnotherScene = true;
+		}
+		VR vr = Scene.Load ();
+		Loop.Run (0.1f);
+		return vr;
+	}
+
+	[Fact]
+	public void Start_TurnsOculusOn_AndOpensTheDefaultStream_InTheSystemLanguage () {
+		CultureInfo.CurrentUICulture = new CultureInfo ("de-DE");
+		VR vr = Play ();
+		Assert.True (vr.oculusVRObjects[0].activeSelf && vr.oculusVRRaycaster.enabled);
+		Assert.False (vr.googleVRObjects[0].activeSelf || vr.googleVRRaycasterG.enabled || vr.googleVRRaycasterP.enabled);
+		Assert.False (vr.UIcanvas.activeSelf);
+		Assert.Equal (125400, vr.mediaPlayer.Info.GetDurationMs ());
+		Assert.Equal ("german", MainMenu.lang);
+		Assert.Equal ("german", LocalizationManager.CurrentLanguage);
+		Assert.False (vr.internetNotification.activeSelf);
+	}
+
+	[Fact]
+	public void Start_Offline_InAnUnmatchedLanguage_ShowsTheInternetNotice_InEnglish () {
+		CultureInfo.CurrentUICulture = new CultureInfo ("nl-NL");
+		Application.internetReachability = NetworkReachability.NotReachable;
+		VR vr = Play ();
+		Assert.True (vr.internetNotification.activeSelf);
+		Assert.Equal ("english", MainMenu.lang);
+	}
+
+	[Fact]
+	public void FilmStarts_ShowsItsDuration_AndHidesBannersAndBuffering () {
+		VR vr = Play ();
+		Assert.Equal ("2:05", vr.durationText.text);
+		Assert.Equal (125400, vr.timeline.maxValue);
+		Assert.False (vr.banners.activeSelf || vr.bufferingMessage.activeSelf);
+		Loop.Run (2);
+		Assert.Equal ("0:02", vr.positionText.text);
+	}
+
+	[Fact]
+	public void UnreadableStream_KeepsTheBufferingMessage () {
+		MainMenu.streamBaseURL = dir + "/absent/";
+		VR vr = Play ();
+		Assert.True (vr.bufferingMessage.activeSelf);
+		Assert.Equal ("", vr.durationText.text);
+	}
+
+	[Fact]
+	public void LocalFilmFromTheMenu_PlaysTheLanguageFile_InTheAmbisonicPlayer () {
+		Mp4 ("german_film.mp4", 1000, 42000);
+		VR vr = Play (new VideoModel { videoId = "7", videoFilename = "film.mp4", currentLanguage = "german", multilanguage = true, ambisonic = true, steroscopic = "leftright" });
+		Assert.Same (vr.mediaPlayerAmbisonic, vr.mediaPlayer);
+		Assert.False (vr.mediaPlayerDefault.gameObject.activeSelf);
+		Assert.Equal (StereoPacking.LeftRight, vr.mediaPlayer.m_StereoPacking);
+		Assert.Equal ("0:42", vr.durationText.text);
+	}
+
+	[Fact]
+	public void AbsentLocalFileFromTheMenu_OpensNothing () {
+		Mp4 ("german_film.mp4", 1000, 42000);
+		VR vr = Play (new VideoModel { videoFilename = "film.mp4", currentLanguage = "german", ambisonic = true });
+		Assert.Equal (0, vr.mediaPlayer.Info.GetDurationMs ());
+		Assert.True (vr.bufferingMessage.activeSelf);
+	}
+}

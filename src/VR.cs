@@ -698,10 +698,8 @@ namespace ixrivik {
 					Invoke ("Pause", 0.5f);
 				}
 			}
-			// Both values are long milliseconds, so this is integer division. It yields 0 until
-			// the very end and 1 only at or past the duration, so the bar stays at its minimum
-			// width for almost the whole film. A zero duration would throw here.
-			float ratio2 = (mediaPlayer.Control.GetCurrentTimeMs () / mediaPlayer.Info.GetDurationMs ());
+			// Both values are long milliseconds, so the position is divided as a float.
+			float ratio2 = ((float)mediaPlayer.Control.GetCurrentTimeMs () / mediaPlayer.Info.GetDurationMs ());
 
 			// The bar is at least 20 wide and grows by ratio2 times the rect width minus 40. With
 			// a 400-wide rect, a ratio of 1 gives 20 + 360 = 380.

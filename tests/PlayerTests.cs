@@ -105,4 +105,75 @@ public class PlayerTests : IDisposable {
 		Assert.Equal (0, vr.mediaPlayer.Info.GetDurationMs ());
 		Assert.True (vr.bufferingMessage.activeSelf);
 	}
+
+	[Fact]
+	public void SpaceKey_PausesHalfASecondLater_InFrontOfTheCamera_AndPlayButtonClickPlaysAfterTheGuard () {
+		VR vr = Play ();
+		Camera.main.transform.eulerAngles = new Vector3 (0, 90, 0);
+		Input.Press ("space");
+		Loop.Run (0.4f);
+		Assert.False (vr.UIcanvas.activeSelf);
+		Loop.Run (0.2f);
+		Assert.True (vr.UIcanvas.activeSelf);
+		Assert.Equal (3, vr.UIcanvas.transform.position.x, 3);
+		Assert.Equal (90, vr.UIcanvas.transform.eulerAngles.y);
+		long paused = vr.mediaPlayer.Control.GetCurrentTimeMs ();
+		vr.PlayButtonClick ();
+		Loop.Run (1);
+		Assert.True (vr.UIcanvas.activeSelf);
+		Assert.Equal (paused, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+		vr.PlayButtonClick ();
+		Loop.Run (1);
+		Assert.False (vr.UIcanvas.activeSelf);
+		Assert.True (vr.mediaPlayer.Control.GetCurrentTimeMs () > paused);
+	}
+
+	[Fact]
+	public void Seeking_SkipsThirtySeconds_AndGoesToTheTimelineOrThePreviewedSecond () {
+		VR vr = Play ();
+		vr.Pause ();
+		long start = vr.mediaPlayer.Control.GetCurrentTimeMs ();
+		vr.FastForward ();
+		Assert.Equal (start + 30000, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+		vr.Rewind ();
+		vr.Rewind ();
+		Assert.Equal (0, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+		vr.timeline.value = 90000;
+		vr.SkipToTimeline ();
+		Assert.Equal (90000, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+		Loop.Run (1);
+		vr.OnTimelinePointerClick (null);
+		Assert.Equal (62000, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+		Assert.False (vr.UIcanvas.activeSelf);
+	}
+
+	[Fact]
+	public void PositionDisplay_FollowsThePosition () {
+		VR vr = Play ();
+		vr.Pause ();
+		vr.mediaPlayer.Control.Seek (62700);
+		Loop.Frame (1f / 72);
+		Assert.Equal (62700, vr.timeline.value);
+		Assert.Equal ("1:02", vr.positionText.text);
+		Assert.Equal (200, vr.progressBar.sizeDelta.x, 3);
+	}
+
+	[Fact]
+	public void Controls2D_FadeWithTheToggle_AndHideWhenIdle () {
+		VR vr = Play (new VideoModel { vrmode = VRModes.None, videoFilename = "film.mp4" });
+		CanvasGroup controls = vr.controls2D.GetComponent<CanvasGroup> ();
+		Assert.True (vr.canvas2D.activeSelf);
+		vr.ToggleControls2D ();
+		Loop.Run (0.25f);
+		Assert.InRange (controls.alpha, 0.4f, 0.6f);
+		Loop.Run (0.3f);
+		Assert.False (vr.controls2D.activeSelf);
+		vr.ToggleControls2D ();
+		Loop.Run (0.6f);
+		Assert.Equal (1, controls.alpha);
+		Loop.Run (4);
+		Assert.True (vr.controls2D.activeSelf);
+		Loop.Run (2);
+		Assert.False (vr.controls2D.activeSelf);
+	}
 }

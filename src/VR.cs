@@ -281,7 +281,8 @@ namespace ixrivik {
 
 		void OnEnable() {
 			mediaPlayer.Events.AddListener (OnVideoEvent);
-
+			vrEyeRayCaster.OnRaycasthit += HandleRayCastHit;
+			selectionRadial.OnSelectionComplete += HandleSelected;
 		}
 
 		public void HandleRayCastHit (RaycastHit hit) {

@@ -7,6 +7,7 @@ using I2.Loc;
 using ixrivik;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
@@ -175,5 +176,56 @@ public class PlayerTests : IDisposable {
 		Assert.True (vr.controls2D.activeSelf);
 		Loop.Run (2);
 		Assert.False (vr.controls2D.activeSelf);
+	}
+
+	[Fact]
+	public void GazeAlongThePausedTimeline_ShowsItsThumbnail_AndLookingAwayHidesIt () {
+		VR vr = Play ();
+		vr.Pause ();
+		Loop.Frame (1f / 72);
+		Assert.Equal ("thumb011", vr.thumbnailRect.GetComponent<Image> ().sprite.name);
+		Assert.Equal ("1:02", vr.currentPositionText.text);
+		Camera.main.transform.eulerAngles = new Vector3 (0, -4.8f, 0);
+		Loop.Frame (1f / 72);
+		Assert.Equal ("thumb006", vr.thumbnailRect.GetComponent<Image> ().sprite.name);
+		Assert.Equal ("0:31", vr.currentPositionText.text);
+		Camera.main.transform.eulerAngles = new Vector3 (0, 30, 0);
+		Loop.Frame (1f / 72);
+		Assert.False (vr.thumbnailRect.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void GazeOnThePlayButtonWhilePaused_FillsTheRadial_ThenPlays () {
+		VR vr = Play ();
+		Camera.main.transform.eulerAngles = new Vector3 (-5.7f, 0, 0);
+		vr.Pause ();
+		Loop.Run (1.5f);
+		Assert.True (vr.selectionRadial.gameObject.activeSelf && vr.UIcanvas.activeSelf);
+		Loop.Run (1);
+		Assert.False (vr.UIcanvas.activeSelf);
+		Assert.False (vr.selectionRadial.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void GazeOffTheUILayer_StartsNoRadial () {
+		VR vr = Play ();
+		GameObject wall = new GameObject ("wall");
+		wall.transform.position = new Vector3 (0, 0, 2);
+		wall.AddComponent<BoxCollider> ();
+		Loop.Run (1);
+		Assert.True (vr.thumbnailRect.gameObject.activeSelf);
+		Assert.False (vr.selectionRadial.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ControllerRay_FollowsTheActiveHand () {
+		Play ();
+		OVRCameraRig rig = VR.cameraRig;
+		foreach ((OVRInput.Controller controller, Transform ray) in new[] { (OVRInput.Controller.RTouch, rig.rightHandAnchor), (OVRInput.Controller.LTouch, rig.leftHandAnchor), (OVRInput.Controller.None, rig.centerEyeAnchor) }) {
+			OVRInput.activeController = controller;
+			Loop.Frame (1f / 72);
+			Assert.Same (ray, OVRGazePointer.instance.rayTransform);
+			Assert.Same (ray, VR.inputModule.rayTransform);
+		}
 	}
 }

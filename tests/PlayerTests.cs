@@ -2,11 +2,11 @@ using System;
 using System.Buffers.Binary;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using I2.Loc;
 using ixrivik;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,6 +15,7 @@ using Xunit;
 // Each test loads the player scene as the host does and runs its loop.
 public class PlayerTests : IDisposable {
 	readonly string dir = Directory.CreateTempSubdirectory ().FullName;
+	readonly string playlist;
 
 	public PlayerTests () {
 		MainMenu.streamBaseURL = dir + "/";
@@ -22,8 +23,8 @@ public class PlayerTests : IDisposable {
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		CultureInfo.CurrentUICulture = new CultureInfo ("en-US");
 		VR.hasStartedFromAnotherScene = false;
-		string english = Directory.CreateDirectory (Path.Combine (dir, "two_drops_of_patience", "english")).FullName;
-		File.WriteAllText (Path.Combine (english, "playlist_ultrahd.m3u8"), "#EXTM3U\n#EXTINF:60.0,\na.ts\n#EXTINF:60.0,\nb.ts\n#EXTINF:5.4,\nc.ts\n#EXT-X-ENDLIST\n");
+		playlist = Path.Combine (Directory.CreateDirectory (Path.Combine (dir, "two_drops_of_patience", "english")).FullName, "playlist_ultrahd.m3u8");
+		File.WriteAllText (playlist, "#EXTM3U\n#EXTINF:60.0,\na.ts\n#EXTINF:60.0,\nb.ts\n#EXTINF:5.4,\nc.ts\n#EXT-X-ENDLIST\n");
 	}
 
 	public void Dispose () {
@@ -227,5 +228,41 @@ public class PlayerTests : IDisposable {
 			Assert.Same (ray, OVRGazePointer.instance.rayTransform);
 			Assert.Same (ray, VR.inputModule.rayTransform);
 		}
+	}
+
+	[Fact]
+	public void FilmEnd_RecordsThePlay_AndStopsThePlayer () {
+		File.WriteAllText (playlist, "#EXTINF:10.5,\na.ts\n");
+		VR vr = Play ();
+		Loop.Run (11);
+		string[] prefs = File.ReadAllLines (Path.Combine (dir, "PlayerPrefs.txt"));
+		Assert.Contains ("Played1=1", prefs);
+		Assert.Contains ("PlayFinished=1", prefs);
+		Assert.Same (vr.defaultTexture, vr.videoMaterial.mainTexture);
+		Assert.True (vr.removePhoneNotification.activeSelf);
+		Assert.Equal (0, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+	}
+
+	[Fact]
+	public void FilmOfTenSecondsOrLess_IsNotEnded () {
+		File.WriteAllText (playlist, "#EXTINF:10.0,\na.ts\n");
+		VR vr = Play ();
+		Loop.Run (11);
+		Assert.False (File.Exists (Path.Combine (dir, "PlayerPrefs.txt")));
+		Assert.Equal (10000, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+	}
+
+	[Fact]
+	public void CloseFromTheMenu_StopsAndLoadsTheMenu_OutsideItLoadsNoScene () {
+		Mp4 ("english_film.mp4", 1000, 60000);
+		VR vr = Play (new VideoModel { videoFilename = "film.mp4" });
+		Loop.Run (1);
+		vr.CloseButtonClick ();
+		Loop.Run (1);
+		Assert.Equal ("mainmenu", SceneManager.loadedScene);
+		Assert.Equal (0, vr.mediaPlayer.Control.GetCurrentTimeMs ());
+		VR.hasStartedFromAnotherScene = false;
+		Play ().CloseButtonClick ();
+		Assert.Null (SceneManager.loadedScene);
 	}
 }

@@ -267,7 +267,6 @@ namespace UnityEngine {
 	}
 
 	public class BoxCollider : Component {
-		public Vector3 center;
 		public Vector3 size = new Vector3 (1, 1, 1);
 	}
 
@@ -287,14 +286,15 @@ namespace UnityEngine {
 	}
 
 	public static class Physics {
-		// The nearest box, active in hierarchy, that the ray enters; boxes are axis-aligned.
+		// The nearest box, active in hierarchy, that the ray enters; boxes are axis-aligned, centred on
+		// their transform.
 		public static bool Raycast (Ray ray, out RaycastHit hitInfo) {
 			hitInfo = new RaycastHit ();
 			float nearest = float.MaxValue;
 			foreach (BoxCollider box in Loop.objects.Where (g => g.activeInHierarchy).SelectMany (g => g.components).OfType<BoxCollider> ()) {
 				Transform t = box.transform;
 				float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
-				float[] c = { t.position.x + box.center.x * t.localScale.x, t.position.y + box.center.y * t.localScale.y, t.position.z + box.center.z * t.localScale.z };
+				float[] c = { t.position.x, t.position.y, t.position.z };
 				float[] h = { box.size.x * t.localScale.x / 2, box.size.y * t.localScale.y / 2, box.size.z * t.localScale.z / 2 };
 				float enter = 0, exit = float.MaxValue;
 				for (int i = 0; i < 3; i++) {

@@ -50,6 +50,6 @@ while ((line = Console.ReadLine ()) != null) {
 
 string Status () {
 	string thumbnail = vr.thumbnailRect.gameObject.activeInHierarchy ? vr.thumbnailRect.GetComponent<UnityEngine.UI.Image> ().sprite?.name + " at " + vr.currentPositionText.text : "off";
-	string notices = string.Join (",", new[] { vr.bufferingMessage, vr.banners, vr.internetNotification, vr.removePhoneNotification }.Where (g => g.activeSelf).Select (g => g.name));
+	string notices = string.Join (",", new[] { vr.bufferingMessage, vr.banners, vr.internetNotification, vr.removePhoneNotification, vr.videoUnavailable }.Where (g => g.activeSelf).Select (g => g.name));
 	return $"position {vr.positionText.text} / {vr.durationText.text} | canvas {(vr.UIcanvas.activeSelf ? "shown" : "hidden")} | 2D controls {(vr.controls2D.activeInHierarchy ? "on" : "off")} alpha {vr.controls2D.GetComponent<CanvasGroup> ().alpha:0.00} | radial {(vr.selectionRadial.gameObject.activeSelf ? "on" : "off")} | thumbnail {thumbnail} | notices {notices} | scene {SceneManager.loadedScene ?? "-"} | player {vr.mediaPlayer.gameObject.name}";
 }

@@ -33,6 +33,7 @@ public static class Scene {
 		vr.thumbnailRect.gameObject.AddComponent<Image> ();
 		vr.progressRect.sizeDelta = new Vector2 (400, 20);
 		vr.selectionRadial.gameObject.SetActive (false);
+		vr.videoUnavailable.SetActive (false);
 
 		OVRCameraRig rig = new GameObject ("OVRCameraRig").AddComponent<OVRCameraRig> ();
 		rig.centerEyeAnchor = new GameObject ("CenterEyeAnchor").AddComponent<Camera> ().transform;

@@ -451,12 +451,14 @@ namespace ixrivik {
 				mediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, videoURL, false);
 			} else {
 				// When a local file is launched from the menu scene but is absent, nothing is
-				// opened. The Play call after this block then acts on whatever the player already
-				// holds.
+				// opened and the unavailable message is shown. The Play call after this block then
+				// acts on whatever the player already holds.
 				if (hasStartedFromAnotherScene) {
 					if (File.Exists (pathOfFile)) {
 						Debug.Log ("File exists, play " + pathOfFile);
 						mediaPlayer.OpenVideoFromFile (MediaPlayer.FileLocation.AbsolutePathOrURL, pathOfFile, false);
+					} else {
+						videoUnavailable.SetActive (true);
 					}
 				} else {
 					Debug.Log ("File doesn't exists, play " + jsonUri);
@@ -632,11 +634,15 @@ namespace ixrivik {
 			
 			// Treats the film as finished once playback is within 100 ms of the duration, and only
 			// for films longer than 10 seconds, so a player that still reports a zero or tiny
-			// duration while loading does not end the film at once. This runs every frame with no
-			// guard flag, so PlayerFinished can be called on several frames in a row until the
-			// player stops or the next video resets the position.
+			// duration while loading does not end the film at once. The guard flag calls
+			// PlayerFinished once per end, until the position leaves the end again.
 			if (mediaPlayer.Control.GetCurrentTimeMs() >= mediaPlayer.Info.GetDurationMs() - 100 && mediaPlayer.Info.GetDurationMs() > 10000) {
-				PlayerFinished ();
+				if (!playerFinishedCalled) {
+					playerFinishedCalled = true;
+					PlayerFinished ();
+				}
+			} else {
+				playerFinishedCalled = false;
 			}
 
 			OVRInput.Controller activeController = OVRInput.GetActiveController();

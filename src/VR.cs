@@ -347,7 +347,7 @@ namespace ixrivik {
 				videoHasStarted = true;
 				// Drops the fractional second. For example, 125400 ms becomes 125 s, shown as
 				// "2:05".
-				int durationInSeconds = (int)((float)mp.Info.GetDurationMs () / 1000f);
+				int durationInSeconds = (int)(mp.Info.GetDurationMs () / 1000f);
 				durationText.text = string.Format ("{0}:{1:D2}", durationInSeconds / 60, durationInSeconds % 60);
 				// The timeline works in milliseconds, matching Seek and GetCurrentTimeMs in Update
 				// and SkipToTimeline.
@@ -483,9 +483,8 @@ namespace ixrivik {
 		public void ToggleControls2D() {
 			_lastInterractionTime = Time.realtimeSinceStartup;
 			CanvasGroup cg = controls2D.GetComponent<CanvasGroup> ();
-			DG.Tweening.Core.TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions> st;
 			if (controls2D.activeSelf) {
-				st = DOTween.To (()=> {
+				DOTween.To (()=> {
 					return cg.alpha;	
 				}, x=> {
 					cg.alpha = x;
@@ -495,7 +494,7 @@ namespace ixrivik {
 
 			} else {
 				controls2D.SetActive (true);
-				st = DOTween.To (()=> {
+				DOTween.To (()=> {
 					return cg.alpha;	
 				}, x=> {
 					cg.alpha = x;
@@ -616,8 +615,7 @@ namespace ixrivik {
 			if (controls2D.activeSelf &&  Time.realtimeSinceStartup - _lastInterractionTime > 5) {
 				_lastInterractionTime = Time.realtimeSinceStartup;
 				CanvasGroup cg = controls2D.GetComponent<CanvasGroup> ();
-				DG.Tweening.Core.TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions> st;
-				st = DOTween.To (()=> {
+				DOTween.To (()=> {
 					return cg.alpha;	
 				}, x=> {
 					cg.alpha = x;
@@ -628,7 +626,7 @@ namespace ixrivik {
 
 			if (mediaPlayer != null && mediaPlayer.Control != null) {
 				timeline.value = mediaPlayer.Control.GetCurrentTimeMs ();
-				int durationInSeconds = (int)((float)mediaPlayer.Control.GetCurrentTimeMs () / 1000f);	
+				int durationInSeconds = (int)(mediaPlayer.Control.GetCurrentTimeMs () / 1000f);	
 				positionText.text = string.Format ("{0}:{1:D2}", durationInSeconds / 60, durationInSeconds % 60);
 			}
 			
@@ -674,7 +672,7 @@ namespace ixrivik {
 				// 0.5, so a 10-minute film (600000 ms) lands on second 300.
 				float ratio = (normalizedPos.x + 500f) / 1000f;
 				if (mediaPlayer != null && mediaPlayer.Control != null) {
-					float dur = (float)mediaPlayer.Info.GetDurationMs ();
+					float dur = mediaPlayer.Info.GetDurationMs ();
 					int thumbSecond = (int)(dur * ratio / 1000f);
 					currentThumbSecond = thumbSecond;
 

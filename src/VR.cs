@@ -626,8 +626,8 @@ namespace ixrivik {
 
 			if (mediaPlayer != null && mediaPlayer.Control != null) {
 				timeline.value = mediaPlayer.Control.GetCurrentTimeMs ();
-				int durationInSeconds = (int)(mediaPlayer.Control.GetCurrentTimeMs () / 1000f);	
-				positionText.text = string.Format ("{0}:{1:D2}", durationInSeconds / 60, durationInSeconds % 60);
+				int positionInSeconds = (int)(mediaPlayer.Control.GetCurrentTimeMs () / 1000f);	
+				positionText.text = string.Format ("{0}:{1:D2}", positionInSeconds / 60, positionInSeconds % 60);
 			}
 			
 			// Treats the film as finished once playback is within 100 ms of the duration, and only
@@ -704,11 +704,11 @@ namespace ixrivik {
 				}
 			}
 			// Both values are long milliseconds, so the position is divided as a float.
-			float ratio2 = ((float)mediaPlayer.Control.GetCurrentTimeMs () / mediaPlayer.Info.GetDurationMs ());
+			float progressRatio = ((float)mediaPlayer.Control.GetCurrentTimeMs () / mediaPlayer.Info.GetDurationMs ());
 
-			// The bar is at least 20 wide and grows by ratio2 times the rect width minus 40. With
-			// a 400-wide rect, a ratio of 1 gives 20 + 360 = 380.
-			progressBar.sizeDelta = new Vector2(20f + ratio2 * (progressRect.rect.width - 40f), progressBar.sizeDelta.y);
+			// The bar is at least 20 wide and grows by progressRatio times the rect width minus
+			// 40. With a 400-wide rect, a ratio of 1 gives 20 + 360 = 380.
+			progressBar.sizeDelta = new Vector2(20f + progressRatio * (progressRect.rect.width - 40f), progressBar.sizeDelta.y);
 			progressBar.anchoredPosition = new Vector2 (10f, 0);
 
 			if (selectionRadialIsVisible) {
